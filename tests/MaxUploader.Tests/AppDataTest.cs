@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 // MaxUploader keeps its state in static fields and the zip job changes the current folder.
@@ -26,6 +27,18 @@ namespace MaxServer.Tests
             string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(path);
             return path;
+        }
+
+        /// <summary>
+        /// Zips UploadFile into max.zip on the library's thread and waits for it.
+        /// </summary>
+        protected void Zip()
+        {
+            Uploader.ZipPath();
+            while (Uploader.getThread1())
+            {
+                Thread.Sleep(20);
+            }
         }
     }
 }

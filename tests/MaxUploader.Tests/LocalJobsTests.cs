@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Threading;
 using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 
@@ -18,11 +17,7 @@ namespace MaxServer.Tests
             File.WriteAllText(Uploader.GetSavePath(), "scene");
             Uploader.CopyImage(Path.Combine(source, "wood.jpg"));
             Uploader.CopyImage(Path.Combine(source, "stone.png"));
-            Uploader.ZipPath();
-            while (Uploader.getThread1())
-            {
-                Thread.Sleep(20);
-            }
+            Zip();
 
             using (var zip = new ZipFile(Uploader.getPath()))
             {

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Text;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Threading;
 using System.IO.Compression;
 using System.Security.Cryptography;
@@ -457,7 +458,7 @@ namespace MaxServer
                     if (fsinfo is DirectoryInfo)     //判断是否为文件夹   
                     {
                         DirectoryInfo subdir = new DirectoryInfo(fsinfo.FullName);
-                        if (subdir.Attributes == FileAttributes.ReadOnly)
+                        if ((subdir.Attributes & FileAttributes.ReadOnly) != 0)
                         {
                             subdir.Attributes = FileAttributes.Normal;
                         }
@@ -569,7 +570,7 @@ namespace MaxServer
                     m_LoginFailMsg = "未输入密码!";
                     return false;
                 }
-                byte[] d = NetworkUtil.DownLoadData("http://user.modelportal.example/user/login.action?user=" + m_userid + "&passwd=" + m_password + "&uol=1&maxversion=" + m_version);
+                byte[] d = NetworkUtil.DownLoadData("http://user.modelportal.example/user/login.action?user=" + WebUtility.UrlEncode(m_userid) + "&passwd=" + WebUtility.UrlEncode(m_password) + "&uol=1&maxversion=" + m_version);
                 JToken json = JObject.Parse(Encoding.UTF8.GetString(d));
                 if (json["errorid"].ToString() != "0")
                 {
@@ -647,7 +648,7 @@ namespace MaxServer
                     m_LoginFailMsg = "未输入密码!";
                     return false;
                 }
-                byte[] d = NetworkUtil.DownLoadData("http://user.modelportal.example/user/login.action?user=" + m_userid + "&passwd=" + password + "&uol=1&maxversion=" + m_version);
+                byte[] d = NetworkUtil.DownLoadData("http://user.modelportal.example/user/login.action?user=" + WebUtility.UrlEncode(m_userid) + "&passwd=" + WebUtility.UrlEncode(password) + "&uol=1&maxversion=" + m_version);
                 JToken json = JObject.Parse(Encoding.UTF8.GetString(d));
                 if (json["errorid"].ToString() != "0")
                 {
@@ -781,7 +782,7 @@ namespace MaxServer
             string filesize = getSize(Environment.GetEnvironmentVariable("APPDATA") + "\\MaxUploadManager\\MaxSource\\max.zip").ToString();
             //获取md5值
             string md5 = getMD5ByMD5CryptoService(Environment.GetEnvironmentVariable("APPDATA") + "\\MaxUploadManager\\MaxSource\\max.zip");
-            string url = "http://3d.modelportal.example/project/finish-upload.action?filename=max.zip&filesize=" + filesize + "&md5=" + md5 + "&sign=" + m_usersign + "&userid=" + m_id + "&proname=" + m_proname;
+            string url = "http://3d.modelportal.example/project/finish-upload.action?filename=max.zip&filesize=" + filesize + "&md5=" + md5 + "&sign=" + m_usersign + "&userid=" + m_id + "&proname=" + WebUtility.UrlEncode(m_proname);
             try
             {
                 byte[] d = NetworkUtil.DownLoadData(url);

@@ -29,6 +29,8 @@ namespace MaxServer.Tests
             Assert.True(Uploader.Login("secret"));
             Assert.Equal("1000", Uploader.GetId());
             Assert.True(File.Exists(Path.Combine(AppData, "enui")));
+            Uploader.username(MixedUser);
+            Assert.True(Uploader.Login(MixedPassword));
         }
 
         [Fact]
@@ -43,12 +45,13 @@ namespace MaxServer.Tests
         [Fact]
         public void LastAndAutomaticLogin_UseTheSavedLogin()
         {
-            LoginAsAlice();
+            Uploader.username(MixedUser);
+            Assert.True(Uploader.Login(MixedPassword));
             Uploader.username("");
             Uploader.password("");
             Assert.True(Uploader.readUserInfo());
-            Assert.Equal("alice", Uploader.GetUserId());
-            Assert.Equal("secret", Uploader.GetPassword());
+            Assert.Equal(MixedUser, Uploader.GetUserId());
+            Assert.Equal(MixedPassword, Uploader.GetPassword());
             Assert.True(Uploader.automaticLogins());
         }
 
@@ -87,12 +90,12 @@ namespace MaxServer.Tests
             LoginAsAlice();
             CollectAndZip("scene");
             Assert.True(Upload());
-            foreach (string name in new[] { "a", "b", "c" })
+            foreach (string name in new[] { "a", "b", "R&D#c" })
             {
                 Uploader.getProname(name);
                 Assert.True(Uploader.getH5Url());
             }
-            Assert.Equal(new[] { "a1", "b2", "c3" }, Uploader.getallurl());
+            Assert.Equal(new[] { "a1", "b2", "R&D#c3" }, Uploader.getallurl());
         }
 
         [Fact]

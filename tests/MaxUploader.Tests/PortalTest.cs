@@ -8,17 +8,19 @@ using PortalServer;
 namespace MaxServer.Tests
 {
     /// <summary>
-    /// Starts the portal stand-in on a free port with the account alice:secret, and sends the
+    /// Starts the portal stand-in on a free port with the accounts alice:secret and MixedUser:MixedPassword, and sends the
     /// library's requests to it as their proxy.
     /// </summary>
     public abstract class PortalTest : AppDataTest, IDisposable
     {
+        // A user name and password with characters that a query string treats as its own.
+        protected const string MixedUser = "a+b@mail.example", MixedPassword = "p&s+w#1";
         readonly Portal portal;
 
         protected PortalTest()
         {
             int port = FreePort();
-            portal = new Portal(port, new[] { "alice:secret" });
+            portal = new Portal(port, new[] { "alice:secret", MixedUser + ":" + MixedPassword });
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
         }
 

@@ -8,8 +8,8 @@ using PortalServer;
 namespace MaxServer.Tests
 {
     /// <summary>
-    /// Starts the portal stand-in on a free port with the accounts alice:secret and MixedUser:MixedPassword, and sends the
-    /// library's requests to it as their proxy.
+    /// Starts the portal stand-in on a free port with the accounts alice:secret and
+    /// MixedUser:MixedPassword, and sends the library's requests to it as their proxy.
     /// </summary>
     public abstract class PortalTest : AppDataTest, IDisposable
     {

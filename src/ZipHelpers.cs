@@ -15,37 +15,36 @@ namespace MaxServer
 			using (ZipOutputStream zipOutputStream = new ZipOutputStream(outStream))
 			{
 				zipOutputStream.SetLevel(9);
-				int num = 0;
-				foreach (KeyValuePair<string, Stream> current in streams)
+				int entriesDone = 0;
+				foreach (KeyValuePair<string, Stream> entry in streams)
 				{
-					num++;
-					string key = current.Key;
-					MaxUploader.logger.Info(key);
+					entriesDone++;
+					MaxUploader.logger.Info(entry.Key);
 					// Each input stream is disposed once copied, so callers hand over ownership.
-					using (Stream stream = current.Value)
+					using (Stream stream = entry.Value)
 					{
-						zipOutputStream.PutNextEntry(new ZipEntry(key));
+						zipOutputStream.PutNextEntry(new ZipEntry(entry.Key));
 						while (true)
 						{
-							int num2 = stream.Read(buffer, 0, buffer.Length);
-							if (num2 <= 0)
+							int bytesRead = stream.Read(buffer, 0, buffer.Length);
+							if (bytesRead <= 0)
 							{
 								break;
 							}
-							zipOutputStream.Write(buffer, 0, num2);
+							zipOutputStream.Write(buffer, 0, bytesRead);
 						}
 						zipOutputStream.Flush();
 					}
 					// Integer percent of entries done, e.g. 3 of 4 gives 75.
-					MaxUploader.m_zip = num * 100 / streams.Count;
+					MaxUploader.m_zip = entriesDone * 100 / streams.Count;
 				}
 				zipOutputStream.Finish();
-				outStream.Position = 0L;
+				outStream.Position = 0;
 				// Copied out before the using block ends, since disposing the zip stream also
 				// closes outStream.
-				outStream.CopyTo(memoryStream, 6500);
+				outStream.CopyTo(memoryStream, buffer.Length);
 			}
-			memoryStream.Position = 0L;
+			memoryStream.Position = 0;
 			return memoryStream;
 		}
 	}

@@ -18,14 +18,14 @@ namespace MaxServer
 			}
 
 			RegistryKey registryKey = Registry.ClassesRoot.OpenSubKey("Applications\\WinRAR.exe\\shell\\open\\command");
-			string text = registryKey.GetValue("WinRAR").ToString();
+			string winRarPath = registryKey.GetValue("WinRAR").ToString();
 			registryKey.Close();
 			// Drops the first character and the last six, leaving Length - 7 characters as the
 			// executable path.
-			text = text.Substring(1, text.Length - 7);
+			winRarPath = winRarPath.Substring(1, winRarPath.Length - 7);
 
 			ProcessStartInfo info = new ProcessStartInfo();
-			info.FileName = text;
+			info.FileName = winRarPath;
 			// The "a" command adds path to the archive, and -r recurses into subfolders.
 			info.Arguments = string.Format("a \"{0}\" \"{1}\" -r", rarName, path);
 			info.WindowStyle = ProcessWindowStyle.Hidden;

@@ -241,11 +241,11 @@ namespace MaxServer
 
         public string GetUserId()
         {
-            return m_userid; ;
+            return m_userid;
         }
         public string GetPassword()
         {
-            return m_password; ;
+            return m_password;
         }
         public string GetId()
         {
